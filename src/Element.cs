@@ -159,7 +159,7 @@ public class Element : MonoBehaviour
             string level = (Main.Instance.currentPack * 1000 + Main.Instance.currentLevel).ToString() + "/" + Main.Instance.currentScene;
             string data = $"{{\"level\": \"{level}\"}}";
             Debug.Log(data);
-            Main.Instance.ddzNetwork.SendStat(DZEventType.TutorGetChip, data);
+            Main.Instance.pelnozaNetwork.SendStat(DZEventType.TutorGetChip, data);
         }
 
         GetComponent<Rotator>().enabled = true;

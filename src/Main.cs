@@ -5,7 +5,7 @@ using System.Linq;
 using Bridalin.Model;
 using Bridalin.Model.UserData;
 using Bridalin.Model.UserData.Chests;
-using Bridalin.Model.UserData.Items.Inventory;
+using static Bridalin.Model.UserData.Items.Inventory;
 using Bridalin.Utils;
 using MiniJSON;
 using UnityEngine;

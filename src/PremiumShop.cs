@@ -103,7 +103,7 @@ public class PremiumShop : MonoBehaviour
             patams = "{\"incoming\":\"Chests_Bagpack\"}";
 
         Debug.Log(patams);
-        Main.Instance.ddzNetwork.SendStat(DZEventType.PremiumShopOpen, patams);
+        Main.Instance.pelnozaNetwork.SendStat(DZEventType.PremiumShopOpen, patams);
 
 
         GetProducts();
@@ -142,7 +142,7 @@ public class PremiumShop : MonoBehaviour
 		{
             string purchase = "{\"type\":\"" + id + "\"}";
             Debug.Log(purchase);
-            Main.Instance.ddzNetwork.SendStat(DZEventType.Buy, purchase);
+            Main.Instance.pelnozaNetwork.SendStat(DZEventType.Buy, purchase);
         });
     }
 
@@ -170,7 +170,7 @@ public class PremiumShop : MonoBehaviour
 
             string str = "{\"type\":\"" + chestName + "\", \"level\": \"Buy\"}";
             Debug.Log(str);
-            Main.Instance.ddzNetwork.SendStat(DZEventType.GetChest, str);
+            Main.Instance.pelnozaNetwork.SendStat(DZEventType.GetChest, str);
         }
 
 
@@ -198,7 +198,7 @@ public class PremiumShop : MonoBehaviour
 
         string purchase = "{\"win\":\"true\"}";
         Debug.Log(purchase);
-        Main.Instance.ddzNetwork.SendStat(DZEventType.PremiumShopClose, purchase);
+        Main.Instance.pelnozaNetwork.SendStat(DZEventType.PremiumShopClose, purchase);
 
         if (Main.Instance.currentPage == Main.Page.Game)
         {

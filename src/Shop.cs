@@ -8,6 +8,7 @@ using Bridalin.Model.UserData.Items;
 using Bridalin.Utils;
 using ElberaKit;
 using Bag;
+using Item = Bag.Item;
 
 public class Shop : MonoBehaviour
 {
@@ -115,7 +116,7 @@ public class Shop : MonoBehaviour
                 string level = Main.Instance.currentPack * 1000 + Main.Instance.currentLevel + "/" + Main.Instance.currentScene;
                 string str = "{\"success\":\"True\", \"type\": \"" + product.type + "\", \"count\": \"" + count + "\"}";
                 Debug.Log(str);
-                Main.Instance.ddzNetwork.SendStat(DZEventType.BuyBust, str);
+                Main.Instance.pelnozaNetwork.SendStat(DZEventType.BuyBust, str);
                 break;
             default:
                 break;

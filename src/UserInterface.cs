@@ -474,7 +474,7 @@ public class UserInterface : MonoBehaviour
             var inventory =
                 "{\"incoming\":\"" + Main.Instance.currentPage + "\"}";
             Debug.Log(inventory);
-            Main.Instance.ddzNetwork.SendStat(DZEventType.ShopOpen, inventory);
+            Main.Instance.pelnozaNetwork.SendStat(DZEventType.ShopOpen, inventory);
             shop.SetActive(true);
             Main.Instance.isShopOpened = true;
 

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Net.Security;
 using System.Security.Cryptography;
-using UnityEngine.Networking;
 using Bridalin.Model.UserData.Levels;
 using Bridalin.Model.UserData.Items;
 using Bridalin.Model.ORM;

@@ -1,0 +1,8 @@
+public enum SoundType
+{
+    key,
+    buy,
+    element,
+    chip,
+    ups
+}
