@@ -165,7 +165,7 @@ namespace Host
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("error: " + e.Message);
+                    Console.WriteLine("error: " + e);
                 }
             }
         }

@@ -107,7 +107,7 @@ public class Field : MonoBehaviour
 
     /// <summary>
     /// Scores the flowers that came onto their colour and the colours completed together, lets the
-    /// head go once it stands on its colour, then ends the scene when all flowers match, or the
+    /// snake go once all of it stands on its colour, then ends the scene when all flowers match, or the
     /// level when the turns are used up.
     /// </summary>
     public void CheckField()
@@ -130,7 +130,7 @@ public class Field : MonoBehaviour
         points.AddForZones(zones);
         matched = nowMatched;
 
-        if (Element.head != null && OnOwnColor(Element.head))
+        if (Element.head != null && Element.snakeList.All(OnOwnColor))
         {
             Element.ClearHead();
         }

@@ -76,6 +76,7 @@ public class LevelsGrid : MonoBehaviour {
 
                 lvlBtn.transform.SetParent(transform, false);
                 lvlBtn.GetComponentInChildren<Text>().text = levelname;
+                lvlBtn.GetComponent<Button>().onClick.AddListener(() => { Main.Instance.currentLevel = lvl; SceneManager.LoadScene("Game"); });
             }
         }
         Debug.Log("LevelsInPack: " + gpack.LevelsInPack);

@@ -64,6 +64,7 @@ public class Main : MonoBehaviour
 
     public void ResetState() {
         Model.Instance.Dispose();
+        GameOver = true;
         Model model = new Model(this, serverUrl);
     }
 

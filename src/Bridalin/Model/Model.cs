@@ -424,8 +424,16 @@ namespace Bridalin.Model
             }));
         }
 
-        public void WriteOtherData(OtherDataId pOther, string pValue) { }
-        public void WriteOtherData(OtherDataId pOther, int pValue) { }
+        public void WriteOtherData(OtherDataId pOther, string pValue)
+        {
+            string url = mServerURL + "/dbmanagement/write_other.php";
+            mParent.StartCoroutine(SendPostData(url, new Dictionary<string, string>() {
+                {"other_id", ((int)pOther).ToString()},
+                {"value", pValue},
+                {"user_id", userKey }
+            }));
+        }
+        public void WriteOtherData(OtherDataId pOther, int pValue) { WriteOtherData(pOther, pValue.ToString()); }
 
         public void WriteUser()
         {
