@@ -230,8 +230,8 @@ namespace Host
             ExitWindow exit = Add<ExitWindow>("ExitWindow", canvas, false);
             exit.gameObject.AddComponent<Animator>();
             exit.wantText = Label("Want", exit.transform);
-            exit.backText = Btn("ExitBtn", exit.transform, controller.Exit, "").GetComponentInChildren<Text>();
-            exit.replayText = Btn("ReplayBtn", exit.transform, controller.Replay, "").GetComponentInChildren<Text>();
+            exit.backText = Btn("ExitBtn", exit.transform, controller.Exit, "").transform.GetChild(0).GetComponent<Text>();
+            exit.replayText = Btn("ReplayBtn", exit.transform, controller.Replay, "").transform.GetChild(0).GetComponent<Text>();
             Btn("CloseBtn", exit.transform, exit.Hide, "X");
             controller.exitWindow = exit.gameObject;
 

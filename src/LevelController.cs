@@ -35,6 +35,9 @@ public class LevelController : MonoBehaviour
     {
         Main.Instance.Clear();
         Element.ClearHead();
+        Element.head = null;
+        Element.snakeList.Clear();
+        Element.makeTurn = false;
         Element.turns = 0;
         Element.isGameStarted = false;
         Element.isChanging = false;

@@ -21,7 +21,11 @@ public abstract class GameTest
 
     protected static void Wait(float seconds) { Host.Game.Wait(seconds); }
 
-    protected static void Click(string path) { Assert.Null(Host.Game.Click(path)); }
+    protected static void Click(string path)
+    {
+        Assert.Null(Host.Game.Click(path));
+        Wait(0.1f);
+    }
 
     protected static void Drag(int from, int to)
     {

@@ -73,7 +73,7 @@ namespace Bridalin.Model.UserData.Items
         {
             int i = -1;
 
-            foreach (var slot in slots)
+            foreach (var slot in slots.ToArray())
             {
                 i++;
                 if (slot.Id == boost)
