@@ -22,6 +22,7 @@ namespace Host
             Player.Reset();
             Model.Instance = null;
             PremiumShop.isOpened = false;
+            PremiumShop.products.Clear();
             Player.RequestHandler = server.Handle;
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);

@@ -232,15 +232,17 @@ public class LevelController : MonoBehaviour
     // ---- boosters ----
 
     /// <summary>
-    /// Takes one booster of that type from the backpack and scores it; with none the shop opens.
+    /// Takes one booster of that type from the backpack and scores it when it can be used now;
+    /// with none in stock the shop opens.
     /// </summary>
-    private bool UseBoost(PowerType type, PointsController.BuffsType buff)
+    private bool UseBoost(PowerType type, PointsController.BuffsType buff, bool usable)
     {
         if (Model.Instance.User.Backpack.GetItemCount((int)type) <= 0)
         {
             ui.ShowShop();
             return false;
         }
+        if (!usable) return false;
         Model.Instance.User.Backpack.UseItem((int)type);
         pointsController.AddForBuff(buff);
         return true;
@@ -248,7 +250,7 @@ public class LevelController : MonoBehaviour
 
     public void Undo()
     {
-        if (Element.fieldStates.Count == 0 || !UseBoost(PowerType.undo, PointsController.BuffsType.Undo)) return;
+        if (!UseBoost(PowerType.undo, PointsController.BuffsType.Undo, Element.fieldStates.Count > 0)) return;
         Element.ClearHead();
         List<int> state = Element.fieldStates.Pop();
         for (int k = 0; k < Element.elements.Count; k++)
@@ -264,7 +266,7 @@ public class LevelController : MonoBehaviour
 
     public void Shuffle()
     {
-        if (Element.head != null || !UseBoost(PowerType.shuffle, PointsController.BuffsType.Shuffle)) return;
+        if (!UseBoost(PowerType.shuffle, PointsController.BuffsType.Shuffle, Element.head == null)) return;
         Element.SaveFieldState();
         List<Element> free = Element.elements.Where(e => e.gameObject.activeSelf).ToList();
         List<int> colors = free.Select(e => e.thisColor).OrderBy(c => Random.Range(0f, 1f)).ToList();
@@ -278,13 +280,13 @@ public class LevelController : MonoBehaviour
 
     public void Reverse()
     {
-        if (Element.snakeList.Count < 2 || !UseBoost(PowerType.reverse, PointsController.BuffsType.Reverse)) return;
+        if (!UseBoost(PowerType.reverse, PointsController.BuffsType.Reverse, Element.snakeList.Count > 1)) return;
         Element.ReverseSnake();
     }
 
     public void ClearClouds()
     {
-        if (Element.clouds.Count + Element.thunderClouds.Count == 0 || !UseBoost(PowerType.clear, PointsController.BuffsType.Clouds)) return;
+        if (!UseBoost(PowerType.clear, PointsController.BuffsType.Clouds, Element.clouds.Count + Element.thunderClouds.Count > 0)) return;
         foreach (int k in Element.clouds.Concat(Element.thunderClouds))
         {
             Destroy(Background.backgrounds[k].transform.GetChild(1).gameObject);
@@ -295,7 +297,7 @@ public class LevelController : MonoBehaviour
 
     public void ChangeElements()
     {
-        if (Element.isChanging || !UseBoost(PowerType.change, PointsController.BuffsType.ChangeElements)) return;
+        if (!UseBoost(PowerType.change, PointsController.BuffsType.ChangeElements, !Element.isChanging)) return;
         Element.isChanging = true;
         foreach (Element el in Element.snakeList)
         {
