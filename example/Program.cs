@@ -121,6 +121,7 @@ namespace Host
                     case Image i: if (i.overrideSprite) parts.Add("[" + i.overrideSprite.name + "]"); break;
                     case Button b: parts.Add(b.interactable ? "(button)" : "(button, off)"); break;
                     case Slider s: parts.Add("slider " + s.value + "/" + s.maxValue); break;
+                    case RawImage r: if (r.texture) parts.Add("[" + r.texture.name + "]"); break;
                     case Element e: parts.Add("cell " + e.Index + " flower " + e.thisColor + (e == Element.head ? " head" : Element.snakeList.Contains(e) ? " snake" : "")); break;
                     case Background b: parts.Add("cell " + b.Index + " field " + b.thisColor); break;
                 }
@@ -140,7 +141,7 @@ namespace Host
             switch (w[0])
             {
                 case "show": return Show();
-                case "click" when w.Length == 2: return Click(w[1]);
+                case "click" when w.Length >= 2: return Click(line.Trim().Substring(6).Trim());
                 case "call" when w.Length >= 3: return Call(w[1], w[2], w.Length > 3 ? w[3] : null);
                 case "drag" when w.Length == 3: return Drag(int.Parse(w[1]), int.Parse(w[2]));
                 case "wait" when w.Length == 2: Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); return null;
