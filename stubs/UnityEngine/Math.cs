@@ -79,9 +79,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
 
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 

@@ -70,7 +70,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Video
 {
-    public enum VideoSource { VideoClip, Url }
+    public enum VideoSource { VideoClip }
 
     public class VideoClip : Object { }
 
