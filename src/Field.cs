@@ -152,8 +152,7 @@ public class Field : MonoBehaviour
     {
         foreach (Background bg in Background.backgrounds)
         {
-            Element el = Element.elements.Find(e => e.Index == bg.Index);
-            bg.transform.GetChild(0).gameObject.SetActive(el != null && OnOwnColor(el));
+            bg.transform.GetChild(0).gameObject.SetActive(OnOwnColor(Element.elements[bg.Index]));
         }
     }
 }

@@ -87,14 +87,24 @@ public class LevelController : MonoBehaviour
             currentField.BeginLevel();
         }
 
-        Bonus bonus = Model.Instance.bonuses.Find(b => b.LevelId == Main.Instance.currentLevel);
-        int next = saved == null ? 0 : saved.Cur_Bonus;
-        if (bonus != null && next < bonus.ChestIds.Length)
+        int chestId = BonusChest(saved);
+        if (chestId > 0)
         {
             GameObject chestScreen = Instantiate(Resources.Load("Prefabs/ChestScreen", typeof(GameObject)) as GameObject);
             chestScreen.transform.SetParent(Main.Instance.tutor.transform.parent, false);
-            chestScreen.GetComponent<ChestScreen>().Setup(100, bonus.ChestIds[next]);
+            chestScreen.GetComponent<ChestScreen>().Setup(100, chestId);
         }
+    }
+
+    /// <summary>
+    /// The chest the level gives on its next win: its bonus chests in turn, counted by Cur_Bonus;
+    /// -1 when there is none.
+    /// </summary>
+    private static int BonusChest(Level saved)
+    {
+        Bonus bonus = Model.Instance.bonuses.Find(b => b.LevelId == Main.Instance.currentLevel);
+        int next = saved == null ? 0 : saved.Cur_Bonus;
+        return bonus != null && next < bonus.ChestIds.Length ? bonus.ChestIds[next] : -1;
     }
 
     private static int[] ReadInts(object list)
@@ -169,10 +179,10 @@ public class LevelController : MonoBehaviour
         int level = Main.Instance.currentLevel;
         Level saved = Model.Instance.User.Packs.GetPack(pack).GetLevel(level);
         int curBonus = saved == null ? 0 : saved.Cur_Bonus;
-        Bonus bonus = Model.Instance.bonuses.Find(b => b.LevelId == level);
-        if (bonus != null && curBonus < bonus.ChestIds.Length)
+        int chestId = BonusChest(saved);
+        if (chestId > 0)
         {
-            Model.Instance.User.UserChests.AddChest(bonus.ChestIds[curBonus]);
+            Model.Instance.User.UserChests.AddChest(chestId);
             curBonus++;
         }
         Model.Instance.User.Packs.GetPack(pack).WriteLevel(new Level(level, pack, pointsController.Points,
