@@ -21,7 +21,10 @@ public class StatsUI : MonoBehaviour
 
     void Awake()
     {
-        Instance = this;
+        if (Instance == null)
+        {
+            Instance = this;
+        }
     }
 
     void Update()

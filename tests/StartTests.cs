@@ -4,6 +4,7 @@ using Bridalin.Model;
 using Bridalin.Model.UserData.Items;
 using Bridalin.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Stats = Bridalin.Model.UserData.Items.Inventory.Stats;
 
@@ -72,6 +73,14 @@ public class StartTests : GameTest
         Assert.NotEqual(key, M.userKey);
         Assert.Equal(20, Count(Stats.Cristals));
         Assert.Equal("MainMenu", Player.ActiveScene);
+
+        Click("MenuCanvas/Packs/Grid/Pack1");
+        Wait(1);
+        Assert.Equal("5", Find("Main/Canvas/Stats/Panel/Lives").GetComponent<Text>().text);
+        Assert.Equal("20", Find("Main/Canvas/Stats/Panel/Cristals").GetComponent<Text>().text);
+        Assert.NotNull(Find("Main/Canvas/Stats/Panel/Buttons/LivesBtn"));
+        Click("Main/Canvas/Stats/Panel/Buttons/CristalsBtn");
+        Assert.NotNull(Find("Main/Canvas/PremiumShop(Clone)/Panel"));
     }
 
     [Fact]
