@@ -207,8 +207,8 @@ namespace Host
             ui.scenes = Obj("Scenes", ui.transform).transform;
             ui.pointSliders = Enumerable.Range(0, 4).Select(n => Add<Slider>("Bar" + n, ui.transform)).ToArray();
             ui.DebugBtn = Btn("DebugBtn", ui.transform, null, "Debug").gameObject;
-            ui.compliteBtn = Btn("CompliteBtn", ui.DebugBtn.transform, null, "Complete");
-            ui.nextSceneBtn = Btn("NextSceneBtn", ui.DebugBtn.transform, null, "Next scene");
+            ui.compliteBtn = Btn("CompliteBtn", ui.DebugBtn.transform, controller.Win, "Complete");
+            ui.nextSceneBtn = Btn("NextSceneBtn", ui.DebugBtn.transform, controller.SceneDone, "Next scene");
             ui.undoImg = Art("Images/UI/Boosts/undo");
             ui.undo_2Img = Art("Images/UI/Boosts/undo_2");
             ui.undo_3Img = Art("Images/UI/Boosts/undo_3");

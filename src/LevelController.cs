@@ -167,7 +167,7 @@ public class LevelController : MonoBehaviour
         }
     }
 
-    private void Win()
+    public void Win()
     {
         Element.isGameStarted = false;
         Inventory inventory = Model.Instance.User.Inventory;

@@ -189,4 +189,25 @@ public class LevelTests : GameTest
         Assert.Equal("Images/UI/Scenes/scene_current", markers.GetChild(1).GetComponent<Image>().overrideSprite.name);
         Assert.True(Element.isGameStarted);
     }
+
+    [Fact]
+    public void TheDebugPanelMovesToTheNextSceneAndCompletesTheLevel()
+    {
+        Assert.Null(Host.Game.Call("Main", "setDebug", null));
+        Click("MenuCanvas/Packs/Grid/Pack1");
+        Wait(1);
+        Click("LevelsCanvas/Grid/1");
+        Wait(1);
+
+        Click("GameCanvas/HUD/DebugBtn/NextSceneBtn");
+        Assert.Equal(3, Element.elements.Count);
+        Transform markers = Find("GameCanvas/HUD/Scenes").transform;
+        Assert.Equal("Images/UI/Scenes/scene_complite", markers.GetChild(0).GetComponent<Image>().overrideSprite.name);
+        Assert.Equal("Images/UI/Scenes/scene_current", markers.GetChild(1).GetComponent<Image>().overrideSprite.name);
+
+        Click("GameCanvas/HUD/DebugBtn/CompliteBtn");
+        Wait(5);
+        Assert.Equal("Levels", Player.ActiveScene);
+        Assert.Contains("\"level_id\":\"1001\"", Server.Handle("get_levels.php?user_id=" + M.userKey, null));
+    }
 }
