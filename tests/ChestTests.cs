@@ -22,7 +22,7 @@ public class ChestTests : GameTest
         M.User.Packs.GetPack(1).WriteLevel(new Bridalin.Model.UserData.Levels.Level(2, 1, 5, 2, 0, 1));
         Click("LevelsCanvas/Grid/3");
         Wait(1);
-        Assert.Equal("Win this level to get a chest! (100%)", Find("Main/Canvas/ChestScreen(Clone)/Text").GetComponent<Text>().text);
+        Assert.Equal("Win this level to get a chest! (100%)", TextOf("Main/Canvas/ChestScreen(Clone)/Text"));
         Assert.Equal("Images/UI/Chests/s-1", Find("Main/Canvas/ChestScreen(Clone)/Chest").GetComponent<Image>().sprite.name);
         Wait(2);
         Assert.Equal(Translations.Translate("tutor_4"), Main.Instance.tutor.messageText.text);

@@ -4,6 +4,7 @@ using Bridalin.Model;
 using Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Starts the game through the host, on a server stand-in of its own.</summary>
@@ -34,6 +35,8 @@ public abstract class GameTest
     }
 
     protected static GameObject Find(string path) { return Host.Game.Find(path); }
+
+    protected static string TextOf(string path) { return Find(path).GetComponent<Text>().text; }
 
     protected List<Dictionary<string, string>> Sent(DZEventType type)
     {

@@ -11,6 +11,13 @@ public class LevelTests : GameTest
 {
     static List<int> Colors() { return Element.elements.OrderBy(e => e.Index).Select(e => e.gameObject.activeSelf ? e.thisColor : -1).ToList(); }
 
+    static void AssertSecondSceneIsCurrent()
+    {
+        Transform markers = Find("GameCanvas/HUD/Scenes").transform;
+        Assert.Equal("Images/UI/Scenes/scene_complite", markers.GetChild(0).GetComponent<Image>().overrideSprite.name);
+        Assert.Equal("Images/UI/Scenes/scene_current", markers.GetChild(1).GetComponent<Image>().overrideSprite.name);
+    }
+
     static void Stock(Inventory.Boosts boost, int count, int slot) { M.User.Backpack.PlaceItem((int)boost, count, slot); }
 
     [Fact]
@@ -38,7 +45,7 @@ public class LevelTests : GameTest
 
         Assert.Equal(4, Count(Stats.Lives));
         Assert.NotNull(Find("GameCanvas/ExitWindow"));
-        Assert.Equal("0", Find("GameCanvas/HUD/Turns").GetComponent<Text>().text);
+        Assert.Equal("0", TextOf("GameCanvas/HUD/Turns"));
         Assert.Null(Host.Game.Drag(0, 1));
         Assert.Equal(12, Element.turns);
 
@@ -184,9 +191,7 @@ public class LevelTests : GameTest
         Assert.Equal(1, Main.Instance.currentScene);
         Assert.False(first);
         Assert.Equal(3, Element.elements.Count);
-        Transform markers = Find("GameCanvas/HUD/Scenes").transform;
-        Assert.Equal("Images/UI/Scenes/scene_complite", markers.GetChild(0).GetComponent<Image>().overrideSprite.name);
-        Assert.Equal("Images/UI/Scenes/scene_current", markers.GetChild(1).GetComponent<Image>().overrideSprite.name);
+        AssertSecondSceneIsCurrent();
         Assert.True(Element.isGameStarted);
     }
 
@@ -201,9 +206,7 @@ public class LevelTests : GameTest
 
         Click("GameCanvas/HUD/DebugBtn/NextSceneBtn");
         Assert.Equal(3, Element.elements.Count);
-        Transform markers = Find("GameCanvas/HUD/Scenes").transform;
-        Assert.Equal("Images/UI/Scenes/scene_complite", markers.GetChild(0).GetComponent<Image>().overrideSprite.name);
-        Assert.Equal("Images/UI/Scenes/scene_current", markers.GetChild(1).GetComponent<Image>().overrideSprite.name);
+        AssertSecondSceneIsCurrent();
 
         Click("GameCanvas/HUD/DebugBtn/CompliteBtn");
         Wait(5);

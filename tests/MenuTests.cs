@@ -15,8 +15,6 @@ public class MenuTests : GameTest
         return Find("LevelsCanvas/Grid").transform.Cast<Transform>().Select(t => t.GetComponentInChildren<Text>().text).ToList();
     }
 
-    static string TextOf(string path) { return Find(path).GetComponent<Text>().text; }
-
     static void ReloadMenu()
     {
         SceneManager.LoadScene("MainMenu");

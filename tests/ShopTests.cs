@@ -15,8 +15,6 @@ public class ShopTests : GameTest
         for (int n = 1; n <= count; n++) M.User.Packs.GetPack(1).WriteLevel(new Level(n, 1, 5, 2, 0, 1));
     }
 
-    static string TextOf(string path) { return Find(path).GetComponent<Text>().text; }
-
     [Fact]
     public void ABoosterIsBoughtForCristalsAndShortCristalsOpenThePremiumShop()
     {

@@ -4,7 +4,6 @@ using Bridalin.Model;
 using Bridalin.Model.UserData.Items;
 using Bridalin.Utils;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Stats = Bridalin.Model.UserData.Items.Inventory.Stats;
 
@@ -76,8 +75,8 @@ public class StartTests : GameTest
 
         Click("MenuCanvas/Packs/Grid/Pack1");
         Wait(1);
-        Assert.Equal("5", Find("Main/Canvas/Stats/Panel/Lives").GetComponent<Text>().text);
-        Assert.Equal("20", Find("Main/Canvas/Stats/Panel/Cristals").GetComponent<Text>().text);
+        Assert.Equal("5", TextOf("Main/Canvas/Stats/Panel/Lives"));
+        Assert.Equal("20", TextOf("Main/Canvas/Stats/Panel/Cristals"));
         Assert.NotNull(Find("Main/Canvas/Stats/Panel/Buttons/LivesBtn"));
         Click("Main/Canvas/Stats/Panel/Buttons/CristalsBtn");
         Assert.NotNull(Find("Main/Canvas/PremiumShop(Clone)/Panel"));
