@@ -467,6 +467,7 @@ public class Element : MonoBehaviour
     {
         if (!canDrag)
         {
+            GetComponent<SpriteRenderer>().sortingOrder = sortingOrder;
             return;
         }
         isDraging = false;
@@ -565,13 +566,15 @@ public class Element : MonoBehaviour
             hitWall = false;
         }
 
-        // This leaves the cell highlight only during a drag in swap mode. It assumes the collider
-        // has an Element.
+        // This leaves the cell highlight, and the swap target, only during a drag in swap mode
+        // and only for a collider that has an Element.
         if (isDraging && isChanging)
         {
 
             Element el = collision.GetComponent<Element>();
+            if (el == null) return;
             Background.backgrounds[el.Index].isBlinking = false;
+            if (currentSwapElement == el) currentSwapElement = null;
         }
     }
 
@@ -584,7 +587,7 @@ public class Element : MonoBehaviour
         if (isChanging)
         {
             Element el = collision.GetComponent<Element>();
-            if (snakeList.Contains(el))
+            if (el == null || snakeList.Contains(el))
             {
                 return;
             }

@@ -80,7 +80,7 @@ public class LevelsGrid : MonoBehaviour {
             }
         }
         Debug.Log("LevelsInPack: " + gpack.LevelsInPack);
-        maxPage = gpack.LevelsInPack / 12;
+        maxPage = (gpack.LevelsInPack + 11) / 12;
         Debug.Log(maxPage);
     }
 
@@ -157,8 +157,8 @@ public class LevelsGrid : MonoBehaviour {
         currentPage--;
         if (currentPage == 1) {
             path.overrideSprite = Resources.Load("Images/Levels/punktir", typeof(Sprite)) as Sprite;
-            leftBtn.GetComponent<Button>().interactable = true;
-            rightBtn.GetComponent<Button>().interactable = false;
+            leftBtn.GetComponent<Button>().interactable = false;
+            rightBtn.GetComponent<Button>().interactable = true;
         }
         StartCoroutine(GetFiles());
     }

@@ -54,7 +54,7 @@ public class PointsController {
 
 	public void AddForZones ( int count ) {
 		if (count >= 2) {
-			if (count >= ZonesPoints.Length) count = ZonesPoints.Length;
+			if (count >= ZonesPoints.Length + 1) count = ZonesPoints.Length + 1;
 			Points += ZonesPoints [count - 2];
 		}
 	}

@@ -52,6 +52,7 @@ public class PremiumShop : MonoBehaviour
         if (data == null) return;
 
         var shop = data["shop"] as List<object>;
+        products.Clear();
 
         foreach (Dictionary<string, object> item in shop)
         {

@@ -187,7 +187,7 @@ public class Tutor : MonoBehaviour
     /// <summary>
     /// Endless cycle: a press at path[0], then after 1 second a single move pass without fade-in,
     /// whose callback starts the whole cycle again. It stops only through StopHand or
-    /// SetWinScreenPos, which stop handCoroutine.
+    /// SetWinScreenPos, which stop handCoroutine and hide the hand, so the pending pass is skipped.
     /// </summary>
     public void HandClickAndMove(Vector2[] path, float speed = 10f)
     {
@@ -197,6 +197,8 @@ public class Tutor : MonoBehaviour
 
         Main.Instance.WaitForAnimation(1, () => 
         {
+            if (!hand.gameObject.activeSelf) return;
+
             if (handCoroutine != null)
             {
                 StopCoroutine(handCoroutine);
@@ -463,10 +465,11 @@ public class Tutor : MonoBehaviour
 
     /// <summary>
     /// StopAllCoroutines also stops typing, hand and pending hide coroutines on this object. The
-    /// player is destroyed last so that the next ShowVideo can add a new VideoPlayer.
+    /// skipped player is destroyed last, and not one that the next step's ShowVideo has added.
     /// </summary>
     public void SkipVideo()
     {
+        VideoPlayer skipped = player;
         player.Stop();
 
         StopAllCoroutines();
@@ -490,7 +493,7 @@ public class Tutor : MonoBehaviour
             OnSkip.Invoke();
         }
 
-        Destroy(player);
+        Destroy(skipped);
     }
 
     /// <summary>
@@ -539,7 +542,7 @@ public class Tutor : MonoBehaviour
     /// <summary>
     /// Advances the tutorial queue one step per call. Blocked while canNextAction is false and a
     /// no-op on an empty list. The hand is stopped first so the next action starts without a
-    /// leftover pointer. When the index passes the end it wraps to 0 without invoking anything, so
+    /// leftover pointer. When the index passes the end it wraps to -1 without invoking anything, so
     /// after the last action one extra tap is spent before action 0 runs again.
     /// </summary>
     public void TutorNextStep()
@@ -557,7 +560,7 @@ public class Tutor : MonoBehaviour
 
         if (currentAction >= actions.Count)
         {
-            currentAction = 0;
+            currentAction = -1;
         }
         else
         {

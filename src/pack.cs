@@ -118,9 +118,8 @@ public class Pack : MonoBehaviour {
 		if(packNumber == 4){
 			return;
 		}
-		// Compares the number of owned packs with the pack number, not whether this pack is owned,
-		// so packs are treated as opened in order.
-		if (Model.Instance.User.Packs.OwnedPacks.Count >= packNumber) {
+		// A pack is entered when the player owns it, whatever other packs are owned.
+		if (Model.Instance.User.Packs.OwnedPacks.ContainsKey (packNumber)) {
 			Main.Instance.currentPack = packNumber;
 			if(!GameDistribution.firstAdShowed){
 				GameDistribution.firstAdShowed = true;
@@ -154,8 +153,9 @@ public class Pack : MonoBehaviour {
 				isAdd = true;
 			}
 			prefab.GetComponent<MessgeWindow>().Setup(bodyText, capText, buttonText, gameObject, ()=>{
-				// Uses the crown count read when the window opened, not the count at confirm time.
-				if(crowns >= needCrownsToOpen){
+				// Uses the crown count read when the window opened, not the count at confirm time. A
+				// pack that another window has unlocked meanwhile is not unlocked again.
+				if(crowns >= needCrownsToOpen && !Model.Instance.User.Packs.OwnedPacks.ContainsKey (packNumber)){
 					lockImage.SetActive (false);
 					openFor.SetActive (false);
 					slider.gameObject.SetActive (true);
@@ -166,8 +166,6 @@ public class Pack : MonoBehaviour {
 
 					Bridalin.Model.UserData.Levels.Pack pack = new Bridalin.Model.UserData.Levels.Pack(packNumber, new List<Level>());
 					Model.Instance.WritePack(pack);
-					// Add throws if the pack key already exists, so a second unlock of the same
-					// pack would fail here.
 					Model.Instance.User.Packs.OwnedPacks.Add(packNumber, pack);
 					Model.Instance.User.Inventory.AddItem(Bridalin.Model.UserData.Items.Inventory.Stats.Crowns, -needCrownsToOpen);
 					string eventData = "{\"level\": \"" + packNumber + "\", \"total\": \"" + Model.Instance.User.Inventory.ItemCount(Bridalin.Model.UserData.Items.Inventory.Stats.Crowns) + "\"}";

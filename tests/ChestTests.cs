@@ -57,6 +57,20 @@ public class ChestTests : GameTest
     }
 
     [Fact]
+    public void AVideoShownByTheNextStepPlaysAfterASkip()
+    {
+        Tutor tutor = Main.Instance.tutor;
+        tutor.gameObject.SetActive(true);
+        tutor.ShowVideo("Video/Undo", 7);
+        tutor.AddAction(() => tutor.ShowVideo("Video/Shuffle", 6));
+        Click("Main/Canvas/Tutor/Video/SkipBtn");
+        Wait(1);
+
+        Assert.True(Assert.Single(tutor.gameObject.GetComponents<UnityEngine.Video.VideoPlayer>()).isPlaying);
+        Assert.Equal("Video/Shuffle", tutor.videoScreen.texture.name);
+    }
+
+    [Fact]
     public void TheBagpackStacksABoostAndRefusesWhenFull()
     {
         Bagpack bagpack = LevelControllerBagpack();
@@ -93,6 +107,14 @@ public class ChestTests : GameTest
         chest.UseDrop();
         Assert.Equal(3, chest.drops.Sum(d => d.Count));
         Assert.Equal(new[] { 3, 1 }, chest.Chest.dropTable.Select(d => d.Count));
+
+        // the draw after a refill is weighted too
+        List<int> afterRefill = Enumerable.Range(0, 100).Select(n =>
+        {
+            chest.drops.ForEach(d => d.Count = 0);
+            return chest.UseDrop().Id;
+        }).ToList();
+        Assert.Contains(2, afterRefill);
     }
 
     [Fact]

@@ -48,7 +48,7 @@ public abstract class GameTest
     {
         if (M.User.Packs.GetPack(pack) == null)
             M.User.Packs.WritePack(new Bridalin.Model.UserData.Levels.Pack(pack, new List<Bridalin.Model.UserData.Levels.Level>()));
-        M.GetBonuses(pack, s => { });
+        M.GetBonuses(pack);
         Main.Instance.currentPack = pack;
         Main.Instance.currentLevel = level;
         SceneManager.LoadScene("Game");

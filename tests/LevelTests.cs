@@ -24,6 +24,7 @@ public class LevelTests : GameTest
     public void Pack1Level1IsPlayedToItsWin()
     {
         StartLevel(1, 1);
+        Assert.Equal(new[] { 3, 6 }, M.bonuses.Select(b => b.LevelId));
         Drag(0, 1);
         Drag(0, 1);
         Drag(1, 2);
@@ -35,6 +36,26 @@ public class LevelTests : GameTest
         Assert.Contains("{\"level_id\":\"1001\",\"pack_id\":\"1\",\"score\":\"9\",\"stars\":\"3\",\"cur_bonus\":\"0\",\"n_try\":\"1\",",
             Server.Handle("get_levels.php?user_id=" + M.userKey, null));
         Assert.Equal(3, M.User.Packs.GetPack(1).CrownsCount);
+    }
+
+    [Fact]
+    public void AReplayKeepsTheBestResult()
+    {
+        StartLevel(1, 1);
+        LevelController.Instance.Win();
+        Wait(5);
+        StartLevel(1, 1);
+        Drag(0, 1);
+        Drag(0, 1);
+        Drag(1, 2);
+        Wait(5);
+        StartLevel(1, 1);
+        LevelController.Instance.Win();
+        Wait(5);
+
+        Bridalin.Model.UserData.Levels.Level level = M.User.Packs.GetPack(1).GetLevel(1);
+        Assert.Equal(new[] { 9, 3, 3 }, new[] { level.Points, level.Crowns, level.N_Try });
+        Assert.Contains("\"score\":\"9\",\"stars\":\"3\"", Server.Handle("get_levels.php?user_id=" + M.userKey, null));
     }
 
     [Fact]
@@ -106,6 +127,29 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void ASwapDragOverAWallAndPastAFlowerSwapsNothing()
+    {
+        Stock(Inventory.Boosts.ChangeElements, 1, 0);
+        StartLevel(2, 1);
+        Click("GameCanvas/HUD/ChangeBtn");
+
+        Element el = Element.elements[3];
+        Collider2D wall = LevelController.Instance.currentField.walls[0].GetComponent<Collider2D>();
+        Collider2D other = Element.elements[1].GetComponent<Collider2D>();
+        el.SendMessage("OnMouseDown");
+        el.SendMessage("OnMouseDrag");
+        el.SendMessage("OnTriggerStay2D", wall);
+        el.SendMessage("OnTriggerStay2D", other);
+        el.SendMessage("OnTriggerExit2D", other);
+        el.SendMessage("OnTriggerExit2D", wall);
+        el.SendMessage("OnMouseUp");
+        Wait(1);
+
+        Assert.Equal(new List<int> { 1, 0, 2, 3 }, Colors());
+        Assert.True(Element.isChanging);
+    }
+
+    [Fact]
     public void ABoosterWithoutStockOpensTheShop()
     {
         StartLevel(3, 1);
@@ -138,6 +182,16 @@ public class LevelTests : GameTest
         Drag(1, 2);
         Wait(3);
         Assert.Equal(Translations.Translate("tutor_3"), tutor.messageText.text);
+    }
+
+    [Fact]
+    public void TheHandStaysHiddenAfterAnEarlyFirstMove()
+    {
+        StartLevel(1, 1);
+        Tutor tutor = Main.Instance.tutor;
+        Host.Game.Drag(0, 0);
+        Wait(3);
+        Assert.False(tutor.hand.gameObject.activeSelf);
     }
 
     [Fact]

@@ -64,6 +64,23 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void AnOwnedPackIsEnteredWhateverPacksBeforeItAreOwned()
+    {
+        M.User.Packs.WritePack(new UserPack(3, new List<Level>()));
+        ReloadMenu();
+        Click("MenuCanvas/Packs/Grid/Pack2");
+        Wait(1);
+        Assert.Equal("MainMenu", Player.ActiveScene);
+        Assert.NotNull(Find("MenuCanvas/MessageWindow(Clone)"));
+
+        ReloadMenu();
+        Click("MenuCanvas/Packs/Grid/Pack3");
+        Wait(1);
+        Assert.Equal("Levels", Player.ActiveScene);
+        Assert.Equal(3, Main.Instance.currentPack);
+    }
+
+    [Fact]
     public void LivesAreBoughtWithCristalsAndRefusedWithout()
     {
         Click("MenuCanvas/Packs/Grid/Pack1");
@@ -123,5 +140,16 @@ public class MenuTests : GameTest
         Wait(1);
         Assert.Equal("Game", Player.ActiveScene);
         Assert.Equal(5, Main.Instance.currentLevel);
+    }
+
+    [Fact]
+    public void TheSecondPageOfTwentyLevelsIsTheLast()
+    {
+        Click("MenuCanvas/Packs/Grid/Pack1");
+        Wait(1);
+        M.User.Packs.GetPack(1).LevelsInPack = 20;
+        Click("LevelsCanvas/RightBtn");
+        Wait(0.5f);
+        Assert.False(Find("LevelsCanvas/RightBtn").GetComponent<Button>().interactable);
     }
 }

@@ -61,6 +61,19 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void AStartOutsideTestModeKeepsThePlayerKey()
+    {
+        string key = M.userKey;
+        Host.Game.Start(Server);
+        Main.Instance.Test = false;
+        Wait(1);
+
+        Assert.Equal("MainMenu", Player.ActiveScene);
+        Assert.Equal(key, M.userKey);
+        Assert.Equal(key, Sent(DZEventType.GameLoaded)[1]["user_id"]);
+    }
+
+    [Fact]
     public void ResetStateForgetsThePlayerAndStartsAnew()
     {
         string key = M.userKey;

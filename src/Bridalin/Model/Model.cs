@@ -124,26 +124,23 @@ namespace Bridalin.Model
         }
 
         public void GetUserKey() {
-            if (Main.Instance.Test)
+            if (!PlayerPrefs.HasKey("userKey"))
             {
-                if (!PlayerPrefs.HasKey("userKey"))
-                {
-                    userKey = GenerateUserKey();
-                    mParent.StartCoroutine(CheckConnection(()=> {
-                        CheckKey();
-                    }));
-
-                    
-                }
-                else
-                {
-                    userKey = PlayerPrefs.GetString("userKey");
+                userKey = GenerateUserKey();
+                mParent.StartCoroutine(CheckConnection(()=> {
                     CheckKey();
-                    WriteUser();
-                    mParent.StartCoroutine(CheckConnection(GetData));
-                    
-                    
-                }
+                }));
+
+                
+            }
+            else
+            {
+                userKey = PlayerPrefs.GetString("userKey");
+                CheckKey();
+                WriteUser();
+                mParent.StartCoroutine(CheckConnection(GetData));
+                
+                
             }
         }
 
@@ -154,10 +151,7 @@ namespace Bridalin.Model
             rng.GetBytes(rndBytes);
             int rnd = BitConverter.ToInt32(rndBytes, 0) & Int32.MaxValue;
             string key = rnd.ToString() + UnixTime.Timestamp(System.DateTime.Now).ToString();
-            if (Main.Instance.Test)
-            {
-                PlayerPrefs.SetString("userKey", key);
-            }
+            PlayerPrefs.SetString("userKey", key);
             return key;
         }
 
@@ -640,9 +634,9 @@ namespace Bridalin.Model
             string url = mServerURL + "/dbmanagement/get_bonuses.php?pack_id=" + pack;
             Debug.Log(url);
             mParent.StartCoroutine(SendGetData(url, (string s) => {
+                ParseBonuses(s);
                 if (afterLoad != null)
                 {
-                    ParseBonuses(s);
                     afterLoad(s);
                 }
             }));

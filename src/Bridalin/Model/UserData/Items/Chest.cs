@@ -123,9 +123,11 @@ namespace Bridalin.Model.UserData.Items
             {
                 this.dropsList = this.copyList(this.Chest.dropTable);
                 this.drops = this.copyList(this.Chest.dropTable);
+                foreach (var d in this.drops) count += d.Count;
             }
             
             float idx = UnityEngine.Random.Range(0, count);
+            if (idx >= count) idx = count - 1;
             
             float range = 0.0f;
             Drop drop = null;

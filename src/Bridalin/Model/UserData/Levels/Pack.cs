@@ -71,8 +71,8 @@ namespace Bridalin.Model.UserData.Levels
         }
 
         /// <summary>
-        /// Points and Crowns are overwritten only when the stored level already has crowns, while
-        /// bonus and tries always are. The model is written with the passed level either way.
+        /// Points and Crowns are overwritten only by a result with more points, while bonus and
+        /// tries always are. The model is written with the level as it is kept.
         /// </summary>
         public void WriteLevel(Level pLevel)
         {
@@ -80,7 +80,7 @@ namespace Bridalin.Model.UserData.Levels
             bool update = Levels.ContainsKey(pLevel.Id);
             if (update)
             {
-                if (Levels[pLevel.Id].Crowns > 0)
+                if (pLevel.Points > Levels[pLevel.Id].Points)
                 {
                     Levels[pLevel.Id].Points = pLevel.Points;
                     Levels[pLevel.Id].Crowns = pLevel.Crowns;
@@ -92,7 +92,7 @@ namespace Bridalin.Model.UserData.Levels
             {
                 Levels.Add(pLevel.Id, pLevel);
             }
-            Model.Instance.WriteLevel(pLevel, update);
+            Model.Instance.WriteLevel(Levels[pLevel.Id], update);
         }
     }
 }
