@@ -24,7 +24,7 @@ public class ChestScreen : MonoBehaviour
         text.text = Translations.TranslateFormat("can_get_chest", chance);
         // Keeps the part before the first underscore, so "g_2" becomes "g" and loads
         // "Images/UI/Chests/gold"; a name without an underscore is used whole.
-        var chestName = Model.Instance.User.Chests.GetChset(chestId).Name.Split('_')[0];
+        var chestName = Model.Instance.User.Chests.GetChest(chestId).Name.Split('_')[0];
         Debug.Log(chestName);
         string path = "Images/UI/Chests/";
         switch (chestName)
@@ -102,12 +102,12 @@ public class ChestScreen : MonoBehaviour
     }
     
 
-    private IEnumerator HideRoutine(float time1, float time2)
+    private IEnumerator HideRoutine(float showTime, float closeTime)
     {        
-        yield return new WaitForSeconds(time1);
+        yield return new WaitForSeconds(showTime);
         animator.SetTrigger("NextAnim");
         Main.Instance.tutor.HideMessage();
-        yield return new WaitForSeconds(time2);
+        yield return new WaitForSeconds(closeTime);
         Destroy(this.gameObject);
     }
 }

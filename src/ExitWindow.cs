@@ -37,10 +37,10 @@ public class ExitWindow : MonoBehaviour
         }
     }
 
-    IEnumerator HideRoutine(float time1)
+    IEnumerator HideRoutine(float time)
     {
 
-        yield return new WaitForSeconds(time1);
+        yield return new WaitForSeconds(time);
         gameObject.SetActive(false);
     }
 

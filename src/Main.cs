@@ -221,9 +221,9 @@ public class Main : MonoBehaviour
     }
 
     public void ShowPrizeScreen(List<KeyValuePair<int, int>> dic) {
-        GameObject SpinnerSet = Resources.Load("Prefabs/PrizeScreen/PrizeScreen") as GameObject;
-        GameObject newSpinnerSet1 = Instantiate(SpinnerSet);
-        newSpinnerSet1.GetComponent<PrizeScreen>().Setup(dic);
-        newSpinnerSet1.transform.SetParent(tutor.transform.parent, false);
+        GameObject prizeScreenRef = Resources.Load("Prefabs/PrizeScreen/PrizeScreen") as GameObject;
+        GameObject prizeScreen = Instantiate(prizeScreenRef);
+        prizeScreen.GetComponent<PrizeScreen>().Setup(dic);
+        prizeScreen.transform.SetParent(tutor.transform.parent, false);
     }
 }

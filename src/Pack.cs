@@ -126,8 +126,8 @@ public class Pack : MonoBehaviour {
 			}
 			// The scene loads only from inside the bonus callback, so the stat is sent before
 			// leaving.
-			Model.Instance.GetBonuses(packNumber, (bonusType)=>{
-				Debug.Log(bonusType);
+			Model.Instance.GetBonuses(packNumber, (bonuses)=>{
+				Debug.Log(bonuses);
 				string eventData = "{\"level\": \"" + packNumber + "\"}";
 				Debug.Log(eventData);
 				Main.Instance.pelnozaNetwork.SendStat(DZEventType.EnterPack, eventData);
@@ -136,7 +136,7 @@ public class Pack : MonoBehaviour {
 		} else {
 			SoundManager.Instance.PlaySound (SoundType.ups);
 			GameObject prefab = Resources.Load ("Prefabs/MessageWindow", typeof(GameObject)) as GameObject;
-			prefab = Instantiate (prefab);
+			GameObject window = Instantiate (prefab);
 			string capText = Bridalin.Utils.Translations.TranslateFormat ("open_collection", needCrownsToOpen);
 			string bodyText = Bridalin.Utils.Translations.Translate ("open_collection_cap");
 			string buttonText = string.Empty;
@@ -152,7 +152,7 @@ public class Pack : MonoBehaviour {
 				img = null;
 				isAdd = true;
 			}
-			prefab.GetComponent<MessgeWindow>().Setup(bodyText, capText, buttonText, gameObject, ()=>{
+			window.GetComponent<MessgeWindow>().Setup(bodyText, capText, buttonText, gameObject, ()=>{
 				// Uses the crown count read when the window opened, not the count at confirm time. A
 				// pack that another window has unlocked meanwhile is not unlocked again.
 				if(crowns >= needCrownsToOpen && !Model.Instance.User.Packs.OwnedPacks.ContainsKey (packNumber)){
@@ -175,7 +175,7 @@ public class Pack : MonoBehaviour {
 			}, img, isAdd);
 			// Parented three levels up with worldPositionStays false, so it keeps its prefab
 			// layout.
-			prefab.transform.SetParent(transform.parent.parent.parent, false);
+			window.transform.SetParent(transform.parent.parent.parent, false);
 		}
 	}
 }

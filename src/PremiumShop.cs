@@ -68,20 +68,20 @@ public class PremiumShop : MonoBehaviour
             int count_1 = int.Parse(item["count_1"].ToString());
             int count_2 = int.Parse(item["count_2"].ToString());
             int item_id = int.Parse(item["item_id"].ToString());
-            int item_quaintity = int.Parse(item["item_quantity"].ToString());
+            int item_quantity = int.Parse(item["item_quantity"].ToString());
             decimal price = decimal.Parse(item["price"].ToString());
 
-            SetupProduct(id, count_1, count_2, item_id, item_quaintity, price);
+            SetupProduct(id, count_1, count_2, item_id, item_quantity, price);
         }
     }
 
-    public void SetupProduct(int id, int count_1, int count_2, int item_id, int item_quaintity, decimal price)
+    public void SetupProduct(int id, int count_1, int count_2, int item_id, int item_quantity, decimal price)
     {
         var tr = buttons[id - 1];
         
         buttons[id - 1].GetComponent<ProductHodlder>().Setup(count_1 + (count_2 != 0 ? " + " + count_2 : string.Empty), "$" + price);
 
-        products.Add(new ShopProduct(count_1 + count_2, item_id, item_quaintity, price));
+        products.Add(new ShopProduct(count_1 + count_2, item_id, item_quantity, price));
     }
 
 	void Start()
@@ -95,16 +95,16 @@ public class PremiumShop : MonoBehaviour
         }
         isOpened = true;
 
-        string patams = "{\"incoming\":\"" + Main.Instance.currentPage + "\"}";
+        string data = "{\"incoming\":\"" + Main.Instance.currentPage + "\"}";
 
         if (Main.Instance.isShopOpened)
-            patams = "{\"incoming\":\"Shop_Bagpack\"}";
+            data = "{\"incoming\":\"Shop_Bagpack\"}";
 
         if(Main.Instance.isChestsOpened)
-            patams = "{\"incoming\":\"Chests_Bagpack\"}";
+            data = "{\"incoming\":\"Chests_Bagpack\"}";
 
-        Debug.Log(patams);
-        Main.Instance.pelnozaNetwork.SendStat(DZEventType.PremiumShopOpen, patams);
+        Debug.Log(data);
+        Main.Instance.pelnozaNetwork.SendStat(DZEventType.PremiumShopOpen, data);
 
 
         GetProducts();
@@ -156,18 +156,18 @@ public class PremiumShop : MonoBehaviour
         Model.Instance.User.Inventory.AddItem(Bridalin.Model.UserData.Items.Inventory.Stats.Cristals, count);
 
 
-        int level = -1;
+        int chestType = -1;
         Debug.Log("id: " + id);
 
-        if (id == 3) level = 12;
-        if (id == 4) level = 17;
-        if (id == 5) level = 14;
-        if (level > 0)
+        if (id == 3) chestType = 12;
+        if (id == 4) chestType = 17;
+        if (id == 5) chestType = 14;
+        if (chestType > 0)
         {
-            Debug.Log(Model.Instance.User.Chests.chests[level].Name);
-            Model.Instance.User.UserChests.AddChest(level);
+            Debug.Log(Model.Instance.User.Chests.chests[chestType].Name);
+            Model.Instance.User.UserChests.AddChest(chestType);
 
-            string chestName = Model.Instance.User.Chests.GetChset(level).Name;
+            string chestName = Model.Instance.User.Chests.GetChest(chestType).Name;
 
             string str = "{\"type\":\"" + chestName + "\", \"level\": \"Buy\"}";
             Debug.Log(str);

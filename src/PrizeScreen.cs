@@ -26,7 +26,7 @@ public class PrizeScreen : MonoBehaviour
 
             GameObject item_go = Instantiate(prizeItemPfb, Vector3.zero, Quaternion.identity);
 
-            item_go.GetComponent<PrizeItem>().Stup(id, count);
+            item_go.GetComponent<PrizeItem>().Setup(id, count);
             item_go.transform.SetParent(container, false);
         }
     }

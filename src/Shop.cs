@@ -88,9 +88,9 @@ public class Shop : MonoBehaviour
 
         foreach (var item in products)
         {
-            GameObject solution = Instantiate(productPfb);
-            solution.transform.SetParent(scroll, false);
-            solution.GetComponent<ProductItem>().Setup(n, item);
+            GameObject productObj = Instantiate(productPfb);
+            productObj.transform.SetParent(scroll, false);
+            productObj.GetComponent<ProductItem>().Setup(n, item);
             n++;
         }
 
@@ -107,7 +107,7 @@ public class Shop : MonoBehaviour
         switch (product.priceType)
         {
             case Product.PriceType.Cracks:
-                BuyForCracs(product);
+                BuyForCracks(product);
                 break;
             case Product.PriceType.Diamonds:
 				BuyForDiamonds(product);
@@ -153,11 +153,11 @@ public class Shop : MonoBehaviour
 		pop.transform.SetParent(Main.Instance.tutor.transform.parent, false);
     }
 
-    void BuyForCracs(Product product)
+    void BuyForCracks(Product product)
     {
-        int cracs = Model.Instance.User.Inventory.ItemCount(Inventory.Stats.Money);
+        int cracks = Model.Instance.User.Inventory.ItemCount(Inventory.Stats.Money);
 
-        if (product.price <= cracs)
+        if (product.price <= cracks)
         {
             if (backpack.PlaceItem(product.type, product.count))
                 Model.Instance.User.Inventory.AddItem(Inventory.Stats.Money, -product.price);

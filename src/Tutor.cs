@@ -72,7 +72,7 @@ public class Tutor : MonoBehaviour
             StopCoroutine(currentCoroutine);
         }
 
-        currentCoroutine = StartCoroutine(writeMessge(current));
+        currentCoroutine = StartCoroutine(writeMessage(current));
     }
 
     public void WriteMessages(int[] sequence)
@@ -112,7 +112,7 @@ public class Tutor : MonoBehaviour
     /// per messageSpeedDelay. Only one typing coroutine runs at a time because the callers stop the
     /// previous one.
     /// </summary>
-    IEnumerator writeMessge(int current)
+    IEnumerator writeMessage(int current)
     {
         messageText.transform.parent.gameObject.SetActive(true);
         messageText.gameObject.SetActive(true);

@@ -102,8 +102,7 @@ public class UserInterface : MonoBehaviour
     /// </summary>
     public void SetWarningTurnsText(bool isWarning)
     {
-        var turnsText = this.turnsText.GetComponent<Animator>();
-        turnsText.SetBool("warning", isWarning);
+        turnsText.GetComponent<Animator>().SetBool("warning", isWarning);
     }
 
     /// <summary>
@@ -471,10 +470,10 @@ public class UserInterface : MonoBehaviour
         Main.Instance.WaitForAnimation(0.5f, delegate
         {
             // The page value goes into the JSON string as is, without escaping.
-            var inventory =
+            var data =
                 "{\"incoming\":\"" + Main.Instance.currentPage + "\"}";
-            Debug.Log(inventory);
-            Main.Instance.pelnozaNetwork.SendStat(DZEventType.ShopOpen, inventory);
+            Debug.Log(data);
+            Main.Instance.pelnozaNetwork.SendStat(DZEventType.ShopOpen, data);
             shop.SetActive(true);
             Main.Instance.isShopOpened = true;
 

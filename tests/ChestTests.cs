@@ -120,7 +120,7 @@ public class ChestTests : GameTest
     [Fact]
     public void DropCountsWrittenAreReadBackByUserChests()
     {
-        UserChest chest = new UserChest(M.User.Chests.GetChset(17), 5, 1);
+        UserChest chest = new UserChest(M.User.Chests.GetChest(17), 5, 1);
         chest.UseDrop();
         chest.UseDrop();
         string row = "{\"userchests\":[{\"id\":5,\"chest_id\":17,\"count\":1,\"n_open\":1,\"drops\":" +

@@ -11,7 +11,7 @@ namespace Bag
         public Image icon;
         public Text countText;
 
-        public void Stup(int id, int count)
+        public void Setup(int id, int count)
         {
             icon.overrideSprite = Resources.Load("Images/Items/" + id, typeof(Sprite)) as Sprite;
             countText.text = count.ToString();

@@ -312,24 +312,24 @@ namespace Bridalin.Model
             }));
         }
 
-        public void GetLevelData(int num, Action<string> onComplite)
+        public void GetLevelData(int num, Action<string> onComplete)
         {
             string url = mServerURL + "/dbmanagement/get_level_data.php?num=" + num;
             Debug.Log(url);
             mParent.StartCoroutine(SendGetData(url, (string str) =>
             {
-                if (onComplite != null)
+                if (onComplete != null)
                 {
-                    onComplite(str);
+                    onComplete(str);
                 }
             }));
         }
 
-        public void GetScores(Action<string> onComplite)
+        public void GetScores(Action<string> onComplete)
         {
             string url = mServerURL + "/dbmanagement/get_scores.php?user_id=" + userKey;
             Debug.Log(url);
-            onComplite( "{\"scores\":[]}" );
+            onComplete( "{\"scores\":[]}" );
         }
 
         public void GetPrices()

@@ -40,7 +40,7 @@ namespace Bridalin.Model.UserData.Chests
         {
             SoundManager.Instance.PlaySound(SoundType.buy);
             List<KeyValuePair<int, int>> prizes = new List<KeyValuePair<int, int>>();
-            foreach (Drop drop in chest.GetDropedDrops())
+            foreach (Drop drop in chest.GetDroppedDrops())
             {
                 if (System.Enum.IsDefined(typeof(Item.ItemType), drop.ItemId))
                 {

@@ -8,7 +8,7 @@ namespace Bridalin.Model.UserData.Items
     public class Backpack
     {
         public List<Item> slots;
-        public bool neverHed;
+        public bool neverHad;
 
         public Backpack(){ }
 
@@ -22,7 +22,7 @@ namespace Bridalin.Model.UserData.Items
 
             if (slots.Count <= 0)
             {
-                neverHed = true;
+                neverHad = true;
                 AddSlot();
                 AddSlot();
                 AddSlot();

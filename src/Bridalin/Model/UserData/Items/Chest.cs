@@ -157,7 +157,7 @@ namespace Bridalin.Model.UserData.Items
         /// <summary>
         /// Makes one draw per chest slot, then uses up one opening and saves the chest.
         /// </summary>
-        public List<Drop> GetDropedDrops()
+        public List<Drop> GetDroppedDrops()
         {
             List<Drop> drops = new List<Drop>();
 

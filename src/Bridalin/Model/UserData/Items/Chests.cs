@@ -16,7 +16,7 @@ namespace Bridalin.Model.UserData.Items
         /// <summary>
         /// The indexer throws KeyNotFoundException for an unknown id.
         /// </summary>
-        public Chest GetChset(int id)
+        public Chest GetChest(int id)
         {
             return chests[id];
         }

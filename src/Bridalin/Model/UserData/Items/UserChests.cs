@@ -29,7 +29,7 @@ namespace Bridalin.Model.UserData.Items
             chests = new List<UserChest>();
             foreach (Dictionary<string, object> item in (List<object>)des["userchests"])
             {
-                Chest chest = Model.Instance.User.Chests.GetChset(int.Parse(item["chest_id"].ToString()));
+                Chest chest = Model.Instance.User.Chests.GetChest(int.Parse(item["chest_id"].ToString()));
                 UserChest userChest = new UserChest(chest,
                     int.Parse(item["id"].ToString()),
                     int.Parse(item["count"].ToString()),
@@ -54,7 +54,7 @@ namespace Bridalin.Model.UserData.Items
 
         public void AddChest(int chestId)
         {
-            UserChest chest = new UserChest(Model.Instance.User.Chests.GetChset(chestId), -1, 1);
+            UserChest chest = new UserChest(Model.Instance.User.Chests.GetChest(chestId), -1, 1);
             chests.Add(chest);
             Model.Instance.WriteUserChest(chest, false);
         }
