@@ -15,7 +15,7 @@ public class ChestScreen : MonoBehaviour
 
     void Start()
     {
-        animator = this.GetComponent<Animator>();
+        animator = GetComponent<Animator>();
     }
 
     public void Setup(int chance, int chestId)
@@ -81,7 +81,7 @@ public class ChestScreen : MonoBehaviour
         chestImg.overrideSprite = sprite;
         text.text = message;
         countText.transform.parent.gameObject.SetActive(true);
-        countText.text = $"{count}{string.Empty}";
+        countText.text = count.ToString();
         chestImg.transform.localScale = new Vector3(scale, scale, scale);
     }
 
@@ -108,6 +108,6 @@ public class ChestScreen : MonoBehaviour
         animator.SetTrigger("NextAnim");
         Main.Instance.tutor.HideMessage();
         yield return new WaitForSeconds(closeTime);
-        Destroy(this.gameObject);
+        Destroy(gameObject);
     }
 }

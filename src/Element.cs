@@ -122,7 +122,7 @@ public class Element : MonoBehaviour
             else
             {
                 // Inactive elements are stored as -1 so the list keeps one slot per element.
-                list.Add((int)-1);
+                list.Add(-1);
             }
         }
 
@@ -231,10 +231,8 @@ public class Element : MonoBehaviour
             return false;
         }
 
-        int cols = Main.Instance.currentSceneObject.Cols;
         // Neighbours come from the index and are -1 off the grid. The head is blocked only when no
         // neighbour is free, visible, enabled and not behind a wall.
-        int rows = Main.Instance.currentSceneObject.Rows;
         int up = GetUpNeighbour();
         int down = GetDownNeighbour();
         int left = GetLeftNeighbour();
@@ -396,9 +394,6 @@ public class Element : MonoBehaviour
     /// </summary>
     void CheckNeighbours()
     {
-        int cols = Main.Instance.currentSceneObject.Cols;
-        int rows = Main.Instance.currentSceneObject.Rows;
-
         CheckWalls();
 
         int left = GetLeftNeighbour();
@@ -407,11 +402,9 @@ public class Element : MonoBehaviour
         {
             if (!Element.elements[left].gameObject.activeSelf || Element.elements[left].isDisabled || leftWall)
             {
-                float x1 = (prevPos.x);
-
-                if (transform.localPosition.x < x1)
+                if (transform.localPosition.x < prevPos.x)
                 {
-                    transform.localPosition = new Vector2(x1, transform.localPosition.y);
+                    transform.localPosition = new Vector2(prevPos.x, transform.localPosition.y);
                 }
             }
         }
@@ -422,11 +415,9 @@ public class Element : MonoBehaviour
         {
             if (!Element.elements[right].gameObject.activeSelf || Element.elements[right].isDisabled || rightWall)
             {
-                float x2 = (prevPos.x);
-
-                if (transform.localPosition.x > x2)
+                if (transform.localPosition.x > prevPos.x)
                 {
-                    transform.localPosition = new Vector2(x2, transform.localPosition.y);
+                    transform.localPosition = new Vector2(prevPos.x, transform.localPosition.y);
                 }
             }
         }
@@ -437,11 +428,9 @@ public class Element : MonoBehaviour
         {
             if (!Element.elements[up].gameObject.activeSelf || Element.elements[up].isDisabled || upWall)
             {
-                float y1 = (prevPos.y);
-
-                if (transform.localPosition.y > y1)
+                if (transform.localPosition.y > prevPos.y)
                 {
-                    transform.localPosition = new Vector2(transform.localPosition.x, y1);
+                    transform.localPosition = new Vector2(transform.localPosition.x, prevPos.y);
                 }
             }
         }
@@ -453,11 +442,9 @@ public class Element : MonoBehaviour
         {
             if (!Element.elements[down].gameObject.activeSelf || Element.elements[down].isDisabled || downWall)
             {
-                float y2 = (prevPos.y);
-
-                if (transform.localPosition.y < y2)
+                if (transform.localPosition.y < prevPos.y)
                 {
-                    transform.localPosition = new Vector2(transform.localPosition.x, y2);
+                    transform.localPosition = new Vector2(transform.localPosition.x, prevPos.y);
                 }
             }
         }

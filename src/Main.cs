@@ -65,7 +65,7 @@ public class Main : MonoBehaviour
     public void ResetState() {
         Model.Instance.Dispose();
         GameOver = true;
-        Model model = new Model(this, serverUrl);
+        new Model(this, serverUrl);
     }
 
     // Use this for initialization
@@ -103,7 +103,7 @@ public class Main : MonoBehaviour
         Lang = Translations.LANG.en;
         tutor.transform.parent.gameObject.SetActive(false);
         Translations.setLang(Lang);
-        Model model = new Model(this, serverUrl);
+        new Model(this, serverUrl);
         pelnozaNetwork = GetComponent<BridalinNetwork>();
 
         tutor.gameObject.SetActive(false);
@@ -193,7 +193,7 @@ public class Main : MonoBehaviour
 
     public void BuyProduct(int id) {
         SoundManager.Instance.PlaySound(SoundType.buy, false);
-        var data = "{\"type\":\"" + (id) + "\"}";
+        var data = "{\"type\":\"" + id + "\"}";
         Debug.Log(data);
         Main.Instance.pelnozaNetwork.SendStat(DZEventType.BuySuccess, data);
         int cristalsCount = PremiumShop.products[id - 1].count;

@@ -66,7 +66,7 @@ public class Pack : MonoBehaviour {
 			int crownsCount = Model.Instance.User.Inventory.ItemCount (Bridalin.Model.UserData.Items.Inventory.Stats.Crowns);
 			needText.text = Bridalin.Utils.Translations.Translate ("need");
 			toOpenText.text = Bridalin.Utils.Translations.Translate ("to_open");
-			needCrownsText.GetComponent<Text> ().text = needCrownsToOpen.ToString ();
+			needCrownsText.text = needCrownsToOpen.ToString ();
 			// The "open for" button appears only when the player can already afford the pack.
 			if(crownsCount >= needCrownsToOpen) {
 				openFor.SetActive (true);
@@ -80,7 +80,7 @@ public class Pack : MonoBehaviour {
 			int crownsCount = Model.Instance.User.Packs.GetPack (packNumber).CrownsCount;
 			// Integer truncation means 143 of 144 crowns gives 99, so the check mark needs every
 			// crown.
-			int progress = (int)(((float)crownsCount / (float)maxCrowns) * 100);
+			int progress = (int)((float)crownsCount / maxCrowns * 100);
 			if (progress == 100) {
 				slider.gameObject.SetActive (false);
 				complitedCheckMark.SetActive (true);

@@ -77,8 +77,6 @@ public class PremiumShop : MonoBehaviour
 
     public void SetupProduct(int id, int count_1, int count_2, int item_id, int item_quantity, decimal price)
     {
-        var tr = buttons[id - 1];
-        
         buttons[id - 1].GetComponent<ProductHodlder>().Setup(count_1 + (count_2 != 0 ? " + " + count_2 : string.Empty), "$" + price);
 
         products.Add(new ShopProduct(count_1 + count_2, item_id, item_quantity, price));
@@ -109,7 +107,7 @@ public class PremiumShop : MonoBehaviour
 
         GetProducts();
 		
-		Button closeBtn = transform.GetChild(transform.childCount - 1).GetComponent<Button>() as Button;
+		Button closeBtn = transform.GetChild(transform.childCount - 1).GetComponent<Button>();
 
         foreach (var item in buttons)
         {

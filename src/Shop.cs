@@ -113,7 +113,6 @@ public class Shop : MonoBehaviour
 				BuyForDiamonds(product);
 
 				int count = Model.Instance.User.Inventory.ItemCount((int)product.type);
-                string level = Main.Instance.currentPack * 1000 + Main.Instance.currentLevel + "/" + Main.Instance.currentScene;
                 string str = "{\"success\":\"True\", \"type\": \"" + product.type + "\", \"count\": \"" + count + "\"}";
                 Debug.Log(str);
                 Main.Instance.pelnozaNetwork.SendStat(DZEventType.BuyBust, str);

@@ -55,7 +55,7 @@ public class Tutor : MonoBehaviour
 
     Vector2 winScreenPos = new Vector2(0, 0);
 
-    Vector2 winMessagePos = new Vector3(-11, 152);
+    Vector2 winMessagePos = new Vector2(-11, 152);
 
     void Start()
     {
@@ -102,8 +102,7 @@ public class Tutor : MonoBehaviour
 
         if (messageText != null && messageText.isActiveAndEnabled)
         {
-            string text = messageText.text;
-            messageText.text = text;
+            messageText.text = messageText.text;
         }
     }
 

@@ -157,7 +157,6 @@ namespace Bridalin.Model
 
         private void CheckKey()
         {
-            string id = SystemInfo.deviceUniqueIdentifier;
             WriteUser();
         }
 

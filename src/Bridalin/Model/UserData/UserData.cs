@@ -32,8 +32,7 @@ namespace Bridalin.Model.UserData
         {
             get
             {
-                int s = Inventory.ItemCount(Items.Inventory.Stats.Points);
-                return s;
+                return Inventory.ItemCount(Items.Inventory.Stats.Points);
             }
         }
 

@@ -130,7 +130,6 @@ namespace Bridalin.Model.UserData.Items
             if (Model.Instance.User.Other.ShouldRemoveLife)
             {
                 UseItem(Stats.Lives);
-                Item life = Items[(int)(Stats.Lives)];
             }
             foreach (KeyValuePair<int, Item> item in Items)
             {
